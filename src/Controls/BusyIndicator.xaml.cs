@@ -48,6 +48,18 @@ namespace Peltano.Cloud.Outlook.AddIn.Controls
 
             //initialize animation
             frameAnim.Render();
+
+            //play it, with this control holding the named lines
+            frameAnim.Begin(this, true);
+        }
+
+        /// <summary>
+        /// The animation in this control's resources. The markup compiler makes no field for a
+        /// resource's x:Name, so it is looked up by its key.
+        /// </summary>
+        private FrameBasedAnimation frameAnim
+        {
+            get { return (FrameBasedAnimation)Resources["frameAnim"]; }
         }
     }
 }

@@ -45,10 +45,10 @@ namespace Peltano.Cloud.Outlook.AddIn.Utility
                 // skipped.
                 if (container.GetCookies(uri).Count > 0)
                 {
-                    // Only cookies whose Domain equals the key, with its leading dot removed, are
-                    // kept.
+                    // Only cookies whose Domain, leading dot aside, equals the key, with its leading
+                    // dot removed, are kept.
                     foreach (Cookie cookie in container.GetCookies(uri))
-                        if (cookie.Domain == domain)
+                        if (cookie.Domain.TrimStart('.') == domain)
                             cookies.Add(cookie);
                     continue;
                 }
@@ -57,7 +57,7 @@ namespace Peltano.Cloud.Outlook.AddIn.Utility
                     continue;
 
                 foreach (Cookie cookie in container.GetCookies(uri))
-                    if (cookie.Domain == domain)
+                    if (cookie.Domain.TrimStart('.') == domain)
                         cookies.Add(cookie);
             }
 

@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Interop;
+using System.Windows.Threading;
 
 namespace Peltano.Cloud.Outlook.AddIn.Utility
 {
@@ -104,6 +105,19 @@ namespace Peltano.Cloud.Outlook.AddIn.Utility
         {
             get;
             private set;
+        }
+
+        /// <summary>
+        /// The dispatcher of the thread that started the add-in. ThisAddIn sets it at startup.
+        /// </summary>
+        internal static Dispatcher UiDispatcher { get; set; }
+
+        /// <summary>
+        /// Runs the action on the add-in's UI thread, which a caller may have left after an await.
+        /// </summary>
+        public static void ExecuteOnUiThread(Action action)
+        {
+            UiDispatcher.Invoke(action);
         }
     }
 }
