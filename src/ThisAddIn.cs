@@ -1,7 +1,6 @@
 using System.Windows.Threading;
+using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
-
-using Peltano.Cloud.Outlook.AddIn.Utility;
 
 namespace Peltano.Cloud.Outlook.AddIn
 {
@@ -15,12 +14,25 @@ namespace Peltano.Cloud.Outlook.AddIn
 
       public static ThisAddIn Instance { get; private set; }
 
+      /// <summary>
+      /// The dispatcher of the thread that started the add-in, Outlook's UI thread.
+      /// </summary>
+      internal Dispatcher Dispatcher { get; private set; }
+
       public void Startup( Application application )
       {
          _application = application;
          // Outlook starts the add-in on its UI thread
-         WindowHelper.UiDispatcher = Dispatcher.CurrentDispatcher;
+         Dispatcher = Dispatcher.CurrentDispatcher;
          Instance = this;
+      }
+
+      /// <summary>
+      /// Outlook asks for the ribbon that it shows.
+      /// </summary>
+      public IRibbonExtensibility CreateRibbonExtensibilityObject()
+      {
+         return new Ribbon();
       }
 
       public AppointmentItem NewAppointment

@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Interop;
-using System.Windows.Threading;
 
 namespace Peltano.Cloud.Outlook.AddIn.Utility
 {
@@ -108,16 +107,11 @@ namespace Peltano.Cloud.Outlook.AddIn.Utility
         }
 
         /// <summary>
-        /// The dispatcher of the thread that started the add-in. ThisAddIn sets it at startup.
-        /// </summary>
-        internal static Dispatcher UiDispatcher { get; set; }
-
-        /// <summary>
         /// Runs the action on the add-in's UI thread, which a caller may have left after an await.
         /// </summary>
         public static void ExecuteOnUiThread(Action action)
         {
-            UiDispatcher.Invoke(action);
+            ThisAddIn.Instance.Dispatcher.Invoke(action);
         }
     }
 }
