@@ -390,8 +390,11 @@ namespace Peltano.Cloud.Outlook.AddIn.WebServiceData
         public static void Logout()
         {
             HttpWebRequest myWebRequest =
-                (HttpWebRequest) WebRequest.Create(SettingsManager.Current.Domain + Command_Logout);
+                (HttpWebRequest) WebRequest.Create(GetServerUri(SettingsManager.Current.Domain) + Command_Logout);
+            myWebRequest.CookieContainer = _cookieContainer;
             HttpWebResponse myWebResponse = (HttpWebResponse) myWebRequest.GetResponse();
+            myWebResponse.Close();
+            _loggedIn = false;
         }
 
         //////////////////////////////
