@@ -35,7 +35,7 @@ dotnet build Peltano.Cloud.Outlook.sln
 
 dotnet stubs/CloudService/bin/Debug/net10.0/CloudService.dll "$pki/service.pem" "$pki/service.key" &
 service=$!
-trap 'kill $service' EXIT
+trap 'kill "$service" 2>/dev/null || true; wait "$service" 2>/dev/null || true' EXIT
 for _ in $(seq 100); do
   curl -sf https://manage.conference.example/ls/done >/dev/null && break
   sleep 0.2
