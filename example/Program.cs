@@ -47,7 +47,7 @@ namespace Peltano.Cloud.Outlook.Example
                 return 2;
             }
 
-            var control = new RibbonControl { Id = id, Context = application.ActiveWindow() };
+            var control = new RibbonControl { Context = application.ActiveWindow() };
             var callback = ribbon.GetType().GetMethod(button.Attribute("onAction").Value);
             try
             {
@@ -63,8 +63,6 @@ namespace Peltano.Cloud.Outlook.Example
 
         private class RibbonControl : IRibbonControl
         {
-            public string Id { get; set; }
-
             public object Context { get; set; }
         }
 

@@ -45,12 +45,11 @@ UserAccount? FindUser(string? email) =>
 UserAccount? SessionUser(HttpRequest request) =>
     request.Cookies.TryGetValue(SessionCookie, out var id) && sessions.TryGetValue(id, out var user) ? user : null;
 
-string StartSession(HttpResponse response, UserAccount user)
+void StartSession(HttpResponse response, UserAccount user)
 {
     var id = Guid.NewGuid().ToString("N");
     sessions[id] = user;
     response.Cookies.Append(SessionCookie, id, new CookieOptions { Path = "/", HttpOnly = true });
-    return id;
 }
 
 object RoomFields(Organisation organisation, Room room)

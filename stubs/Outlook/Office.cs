@@ -11,8 +11,6 @@ namespace Microsoft.Office.Core
     /// <summary>Office hands the control that was clicked to a ribbon callback.</summary>
     public interface IRibbonControl
     {
-        string Id { get; }
-
         /// <summary>The window the ribbon belongs to: an Explorer or an Inspector.</summary>
         object Context { get; }
     }
