@@ -391,6 +391,12 @@ namespace Peltano.Cloud.Outlook.AddIn.WebServiceData
         {
             HttpWebRequest myWebRequest =
                 (HttpWebRequest) WebRequest.Create(GetServerUri(SettingsManager.Current.Domain) + Command_Logout);
+            if (_cookieContainer == null)
+            {
+                // Right after a start: the saved session, as StillLoggedIn loads it
+                _cookieContainer = new CookieContainer();
+                SettingsManager.Current.Cookies?.ForEach(c => _cookieContainer.Add(c));
+            }
             myWebRequest.CookieContainer = _cookieContainer;
             HttpWebResponse myWebResponse = (HttpWebResponse) myWebRequest.GetResponse();
             myWebResponse.Close();

@@ -109,6 +109,28 @@ namespace Peltano.Cloud.Outlook.AddIn.Tests
             Assert.NotEmpty(await PeltanoCloudApi.InboundPreferredNumbers());
         }
 
+        [Fact]
+        public void SignOutRightAfterAStartEndsTheSavedSession()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "peltano-settings-" + Guid.NewGuid().ToString("N")));
+            var session = SignIn("ann@conference.example", "ann-secret");
+            SettingsManager.Current.Cookies = new List<Cookie> { session };
+            SettingsManager.Save();
+
+            // A fresh start: the add-in's static state anew, its settings read from the file
+            var start = AppDomain.CreateDomain("Fresh start", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                start.DoCallBack(PeltanoCloudApi.Logout);
+            }
+            finally
+            {
+                AppDomain.Unload(start);
+            }
+
+            Assert.Contains("\"COD\":\"ET003\"", Get("getLoggedInUserAccount", session));
+        }
+
         private static Cookie SignIn(string login, string password)
         {
             var cookies = new CookieContainer();
