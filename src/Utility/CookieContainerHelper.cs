@@ -38,11 +38,11 @@ namespace Peltano.Cloud.Outlook.AddIn.Utility
                 if (domain.StartsWith("."))
                     domain = domain.Substring(1);
 
-                if (!Uri.TryCreate(string.Format("http://{0}/", domain), UriKind.RelativeOrAbsolute, out uri))
+                if (!Uri.TryCreate(string.Format("https://{0}/", domain), UriKind.RelativeOrAbsolute, out uri))
                     continue;
 
-                // If the http lookup finds any cookies, the https lookup for that domain is
-                // skipped.
+                // The https lookup finds the secure cookies and the others too. If it finds any
+                // cookies, the http lookup for that domain is skipped.
                 if (container.GetCookies(uri).Count > 0)
                 {
                     // Only cookies whose Domain, leading dot aside, equals the key, with its leading
@@ -53,7 +53,7 @@ namespace Peltano.Cloud.Outlook.AddIn.Utility
                     continue;
                 }
 
-                if (!Uri.TryCreate(string.Format("https://{0}/", domain), UriKind.RelativeOrAbsolute, out uri))
+                if (!Uri.TryCreate(string.Format("http://{0}/", domain), UriKind.RelativeOrAbsolute, out uri))
                     continue;
 
                 foreach (Cookie cookie in container.GetCookies(uri))

@@ -216,7 +216,8 @@ namespace Peltano.Cloud.Outlook.AddIn.Views
         /// </summary>
         private void ControlsEnabled(bool enable)
         {
-            this.emailAddressTextBox.IsEnabled = enable;
+            // Phase2 keeps the e-mail box disabled, as ShowLoginPhase sets it
+            this.emailAddressTextBox.IsEnabled = enable && _loginPhase == LoginPhase.Phase1;
             this.passwordTextBox.IsEnabled = enable;
             this.domainInputPanel.IsEnabled = enable;
             this.signInButton.IsEnabled = enable;

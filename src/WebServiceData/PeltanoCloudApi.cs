@@ -49,7 +49,7 @@ namespace Peltano.Cloud.Outlook.AddIn.WebServiceData
         private const string WordDelimiter = " ";
 
         private const string ClusterDescriptorRequest =
-            "http://webapp.videoservice.example/SeldetixCarrierServer/useragentapi?api=describeCluster";
+            "https://webapp.videoservice.example/SeldetixCarrierServer/useragentapi?api=describeCluster";
 
         private const string SuccessRedirect = "<html><head><META http-equiv='refresh' content='0;URL={0}'></head>";
         private const int StartingPort = 7777;
@@ -140,6 +140,9 @@ namespace Peltano.Cloud.Outlook.AddIn.WebServiceData
             
             _loggedIn = false;
             _cookieContainer = new CookieContainer();
+            // A new sign-in may be another account's: its lists are fetched anew
+            _meetingLocationsCache = null;
+            _userCache = null;
 
             // See if the last cookies we have stored will still work
             if (await StillLoggedIn())
@@ -401,6 +404,8 @@ namespace Peltano.Cloud.Outlook.AddIn.WebServiceData
             HttpWebResponse myWebResponse = (HttpWebResponse) myWebRequest.GetResponse();
             myWebResponse.Close();
             _loggedIn = false;
+            SettingsManager.Current.Cookies = null;
+            SettingsManager.Save();
         }
 
         //////////////////////////////
@@ -432,6 +437,8 @@ namespace Peltano.Cloud.Outlook.AddIn.WebServiceData
 
         private static void InitializeHttpServer(IPEndPoint endPoint, string loginServiceUrl, string userId)
         {
+            // A sign-in left in the browser: its server gives up its port
+            _httpServer?.Dispose();
             _httpServer = new HttpServer();
 
             _httpServer.RequestReceived +=
@@ -440,8 +447,8 @@ namespace Peltano.Cloud.Outlook.AddIn.WebServiceData
                     if (e.Request.Path.EndsWith(SuccessFlag))
                     {
                         var query = HttpUtility.ParseQueryString(e.Request.Url.Query);
-                        string token = query[TokenParameterName].Trim();
-                        string next = query[NextParameterName].Trim();
+                        string token = query[TokenParameterName]?.Trim();
+                        string next = query[NextParameterName]?.Trim();
 
                         using (StreamWriter output = new StreamWriter(e.Response.OutputStream))
                         {
@@ -480,6 +487,11 @@ namespace Peltano.Cloud.Outlook.AddIn.WebServiceData
                 SettingsManager.Save();
 
                 _ssoLoginComplete.SetResult(true);
+            }
+            else
+            {
+                // The token was not taken: the sign-in ends, not signed in
+                _ssoLoginComplete.SetResult(false);
             }
         }
 
@@ -622,6 +634,10 @@ namespace Peltano.Cloud.Outlook.AddIn.WebServiceData
                                  .ForEach(line =>
                                           {
                                               int pos = line.IndexOf(NameValueSeparator);
+                                              if (pos < 0)
+                                              {
+                                                  return;
+                                              }
 
                                               namedValues.Add(line.Substring(0, pos),
                                                               line.Substring(pos + 1));
@@ -673,6 +689,11 @@ namespace Peltano.Cloud.Outlook.AddIn.WebServiceData
             var result = new  LoginDetails();
 
             string loginDetailPage = await GetWebResponse(BuildCheckEmailQuery(emailAddress, ipAddress), true, 12000, false);
+            if (loginDetailPage == null)
+            {
+                // The node can't be reached or failed: the next node is tried
+                return result;
+            }
 
             NameValueCollection namedValues = GetNameValuePairsFromNewlineDelimitedResponse(loginDetailPage);
 
@@ -826,9 +847,9 @@ namespace Peltano.Cloud.Outlook.AddIn.WebServiceData
                 myWebRequest.Timeout = timeout;
                 string result = await GetWebResponseData(myWebRequest);
 
-                if (!jsonResponse || result.Contains(ResultOkToken))
+                if (result == null || !jsonResponse || result.Contains(ResultOkToken))
                 {
-                    // Response just a string, or is an expected JSON blob
+                    // No response (null to the caller), response just a string, or is an expected JSON blob
                     return result;
                 }
 
@@ -882,9 +903,9 @@ namespace Peltano.Cloud.Outlook.AddIn.WebServiceData
 
                 string result = await GetWebResponseData(myWebRequest);
 
-                if (!jsonResponse || result.Contains(ResultOkToken))
+                if (result == null || !jsonResponse || result.Contains(ResultOkToken))
                 {
-                    // Response just a string, or is an expected JSON blob
+                    // No response (null to the caller), response just a string, or is an expected JSON blob
                     return result;
                 }
 

@@ -2,7 +2,7 @@
 // user accounts, meeting rooms, devices and preferred dial-in numbers, and the sessions, in memory,
 // seeded from data.json, and answers the calls that the add-in makes: the API under /api/, the
 // cluster's sign-in kind check, and a plain stand-in of the single sign-on service under /ls/.
-// It listens on 127.0.0.1, port 80 (http) and 443 (https).
+// It listens on 127.0.0.1, port 443 (https).
 // Usage: CloudService <certificate.pem> <key.pem>
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
@@ -21,7 +21,6 @@ var builder = WebApplication.CreateBuilder();
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
 builder.WebHost.ConfigureKestrel(kestrel =>
 {
-    kestrel.Listen(IPAddress.Loopback, 80);
     kestrel.Listen(IPAddress.Loopback, 443, listen => listen.UseHttps(certificate));
 });
 var app = builder.Build();

@@ -20,6 +20,8 @@ namespace Peltano.Cloud.Outlook.AddIn.Tests
 
         public CloudApiTests()
         {
+            // Sign-out saves the settings: to a file of the test's own
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "peltano-settings-" + Guid.NewGuid().ToString("N")));
             // The sign-in kind check passes through WPF message boxes, which Mono cannot load
             SettingsManager.Current.ForceNonSso = true;
             SettingsManager.Current.UserId = "ann@conference.example";
@@ -82,6 +84,13 @@ namespace Peltano.Cloud.Outlook.AddIn.Tests
 
             Assert.Equal("Ann Archer", await PeltanoCloudApi.GetMyName());
             Assert.Equal("1001", await PeltanoCloudApi.GetMyPhoneExtension());
+
+            // Another account signs in, as the sign-in dialog does it: its own name and extension
+            SettingsManager.Current.UserId = "olga@other.example";
+            Assert.True(await PeltanoCloudApi.Login("conference.example", "olga@other.example", "olga-secret", true));
+            Assert.Equal("Olga Ott", await PeltanoCloudApi.GetMyName());
+            Assert.Equal("1101", await PeltanoCloudApi.GetMyPhoneExtension());
+            PeltanoCloudApi.Logout();
         }
 
         [Fact]
@@ -104,15 +113,14 @@ namespace Peltano.Cloud.Outlook.AddIn.Tests
             PeltanoCloudApi.Logout();
 
             Assert.Contains("\"COD\":\"ET003\"", Get("getLoggedInUserAccount", session));
+            Assert.Null(SettingsManager.Current.Cookies);
             SettingsManager.Current.Password = "ann-secret";
-            SettingsManager.Current.Cookies = null;
             Assert.NotEmpty(await PeltanoCloudApi.InboundPreferredNumbers());
         }
 
         [Fact]
         public void SignOutRightAfterAStartEndsTheSavedSession()
         {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "peltano-settings-" + Guid.NewGuid().ToString("N")));
             var session = SignIn("ann@conference.example", "ann-secret");
             SettingsManager.Current.Cookies = new List<Cookie> { session };
             SettingsManager.Save();

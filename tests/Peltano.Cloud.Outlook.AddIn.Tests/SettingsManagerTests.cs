@@ -77,12 +77,14 @@ namespace Peltano.Cloud.Outlook.AddIn.Tests
         {
             var container = new CookieContainer();
             container.SetCookies(new Uri("https://manage.conference.example/api/login"), "CLIENT=abc; path=/");
+            container.SetCookies(new Uri("https://manage.conference.example/api/login"), "KEY=def; path=/; secure");
             container.SetCookies(new Uri("https://login.conference.example/ls/getcookie"), "SSO=xyz; domain=.conference.example; path=/");
 
             var cookies = CookieContainerHelper.List(container);
 
-            Assert.Equal(2, cookies.Count);
+            Assert.Equal(3, cookies.Count);
             Assert.Contains(cookies, c => c.Name == "CLIENT" && c.Value == "abc");
+            Assert.Contains(cookies, c => c.Name == "KEY" && c.Value == "def");
             Assert.Contains(cookies, c => c.Name == "SSO" && c.Value == "xyz");
         }
     }
