@@ -211,7 +211,7 @@ namespace Peltano.Cloud.Outlook.AddIn
 
          sb.AppendLine();
          sb.AppendLine( IndentSpacer + Properties.Resources.AdditionalNumbersHeader );
-         sb.AppendLine( "\u00A0\u00A0\u00A0https://call.conference.example/numbers" );
+         sb.AppendLine( IndentSpacer + AdditionalNumbersUrl );
 
          sb.AppendLine();
          sb.AppendLine();

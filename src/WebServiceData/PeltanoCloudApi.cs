@@ -1011,7 +1011,7 @@ namespace Peltano.Cloud.Outlook.AddIn.WebServiceData
         {
             // Search the port numbers from the starting port up to 65,535 for an available one
             int port;
-            for (port = startingPort; port <= 65535; port++)
+            for (port = startingPort; port <= IPEndPoint.MaxPort; port++)
             {
                 if (PortIsAvailable(port))
                 {
