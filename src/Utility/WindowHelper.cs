@@ -75,7 +75,7 @@ namespace Peltano.Cloud.Outlook.AddIn.Utility
               () =>
               {
                   //instantiate the T window type
-                  CurrentDialog = Activator.CreateInstance<T>() as Window;
+                  CurrentDialog = Activator.CreateInstance<T>();
                   if (CurrentDialog != null)
                   {
                       // ShowDialog runs its own message loop on this thread, which is why the

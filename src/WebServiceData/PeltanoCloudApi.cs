@@ -583,8 +583,6 @@ namespace Peltano.Cloud.Outlook.AddIn.WebServiceData
                 return null;
             }
 
-            var rawResponse = JObject.Parse(response);
-
             return JsonConvert.DeserializeObject<MeetingRoom>(response);
         }
 
@@ -665,9 +663,7 @@ namespace Peltano.Cloud.Outlook.AddIn.WebServiceData
             {
                 try
                 {
-                    var addressResult = await GetLoginDetailsFromClusterIp(emailAddress, clusterAddressList[i]);
-
-                    result = addressResult;
+                    result = await GetLoginDetailsFromClusterIp(emailAddress, clusterAddressList[i]);
 
                     // Success - we're done
                     if (result.ResultOk)
@@ -764,10 +760,7 @@ namespace Peltano.Cloud.Outlook.AddIn.WebServiceData
                 await Login(SettingsManager.Current.Domain, SettingsManager.Current.UserId, SettingsManager.Current.Password);
                 if (_loggedIn)
                 {
-                    var users = await GetUserAccountList();
-
-                    var result = users;
-                    return result;
+                    return await GetUserAccountList();
                 }
             }
             return new List<User>();
@@ -780,10 +773,8 @@ namespace Peltano.Cloud.Outlook.AddIn.WebServiceData
             {
                 try
                 {
-                    var result  = (_userCache = JsonConvert.DeserializeObject<IEnumerable<User>>(JObject.Parse(response)[Field_UserList].ToString()))
+                    return (_userCache = JsonConvert.DeserializeObject<IEnumerable<User>>(JObject.Parse(response)[Field_UserList].ToString()))
                                         .Where(user => user.usageType != UsageTypePersonal).ToList();
-
-                    return result;
                 }
                 catch
                 {
@@ -805,9 +796,8 @@ namespace Peltano.Cloud.Outlook.AddIn.WebServiceData
                     {
                         try
                         {
-                            var result = JsonConvert.DeserializeObject<IEnumerable<Device>>(JObject.Parse(response)[Field_DeviceList].ToString())
+                            return JsonConvert.DeserializeObject<IEnumerable<Device>>(JObject.Parse(response)[Field_DeviceList].ToString())
                                         .Where(device => device.usageType == UsageTypeShared).ToList();
-                            return result;
                         }
                         catch
                         {
